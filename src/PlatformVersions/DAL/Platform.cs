@@ -1,0 +1,7 @@
+namespace Obravel.PlatformVersions.DAL
+{
+    public class Platform
+    {
+        public byte Id { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+CREATE TABLE platforms (
+    id smallserial PRIMARY KEY,
+    name text NOT NULL UNIQUE
+);
+INSERT INTO platforms (name) VALUES ('None');
