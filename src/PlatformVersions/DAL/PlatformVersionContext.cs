@@ -12,7 +12,6 @@ namespace Obravel.PlatformVersions.DAL
         public PlatformVersionContext()
         {
             Connection = new NpgsqlConnection(ConfigurationManager.ConnectionStrings["PlatformVersionContext"].ConnectionString);
-            Connection.Open();
         }
 
         public void Dispose()

@@ -1,3 +1,4 @@
+using System.Data;
 using Npgsql;
 
 namespace Obravel.PlatformVersions.DAL.Services
@@ -7,6 +8,10 @@ namespace Obravel.PlatformVersions.DAL.Services
         /// <summary>The platform of that name, null when there is none</summary>
         public static Platform Find(PlatformVersionContext ctx, string name)
         {
+            if (ctx.Connection.State != ConnectionState.Open)
+            {
+                ctx.Connection.Open();
+            }
             using (var command = new NpgsqlCommand("SELECT id FROM platforms WHERE name = @name", ctx.Connection))
             {
                 command.Parameters.AddWithValue("name", name);
