@@ -38,9 +38,9 @@ namespace Obravel.API.Base.Filters
                     Logger.Warn("Current response headers is empty");
                     return;
                 }
-                foreach (var i in headers)
+                foreach (var header in headers)
                 {
-                    actionExecutedContext.Response.Headers.Add(i.Key, i.Value);
+                    actionExecutedContext.Response.Headers.Add(header.Key, header.Value);
                 }
             }
             else
