@@ -15,7 +15,7 @@ namespace Obravel.API.Base.Filters
                 Logger.Debug("Action executed context is null");
                 return;
             }
-            if (actionExecutedContext.Response?.Headers == null)
+            if (actionExecutedContext.Response == null)
             {
                 Logger.Debug("Action executed context response is null");
                 return;
